@@ -23,3 +23,10 @@ public class InGameConfiguration : MonoBehaviour
         AudioListener.pause = t.isOn;
     }
 }
+
+public enum Language
+{
+    Indonesia,
+    English,
+    French
+}

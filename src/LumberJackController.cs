@@ -229,3 +229,10 @@ public class LumberJackController : MonoBehaviour
             }
         }
     }
+
+public enum LumberJackState
+{
+    Scanning,
+    Lumbering,
+    Run
+}

@@ -56,3 +56,10 @@ public class SplashScreen : MonoBehaviour
         SceneManager.LoadScene(sceneToLoad);
     }
 }
+
+[System.Serializable]
+public struct SplashImage
+{
+    public Sprite image;
+    public float duration;
+}
