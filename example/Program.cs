@@ -41,12 +41,12 @@ public static class Host
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0)
             return;
-        if (words[0] == "wait")
-            Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
-        else if (words[0] == "show")
+        if (words[0] == "show")
             Show(null, "");
         else if (words.Length < 2)
             throw new ArgumentException("commands: wait S | show | NAME[#K] MEMBER [ARG]");
+        else if (words[0] == "wait")
+            Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
         else
             Call(Find(words[0]), words[1], words.Length > 2 ? words[2] : null);
     }
