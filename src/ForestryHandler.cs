@@ -135,7 +135,7 @@ public class ForestryHandler : MonoBehaviour
 
         CancelInvoke();
 
-        // This refills the magazine unless it is already full or a charge is running.
+        // This refills the magazine unless it is already full or a charge or reload is running.
         Reload();
         foreach (LumberJackController lc in FindObjectsOfType<LumberJackController>())
         {
@@ -326,8 +326,8 @@ public class ForestryHandler : MonoBehaviour
 
     public void Reload()
     {
-        // No reload while charging or while the magazine holds 10.
-        if (ShootEnumerator != null || m_bulletCount > 9) return;
+        // No reload while charging, while reloading or while the magazine holds 10.
+        if (ShootEnumerator != null || isReloading || m_bulletCount > 9) return;
 
         StartCoroutine(Reloading());
     }

@@ -223,7 +223,7 @@ public class LumberJackController : MonoBehaviour
                     item.material.SetColor("Tint", c);
                 }
 
-                transform.Translate(transform.forward * Time.deltaTime);
+                transform.Translate(Vector3.forward * Time.deltaTime);
 
                 yield return null;
             }

@@ -14,6 +14,7 @@ namespace UnityEngine
             this.z = z;
         }
 
+        public static Vector3 forward => new Vector3(0f, 0f, 1f);
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
