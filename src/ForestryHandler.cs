@@ -162,7 +162,8 @@ public class ForestryHandler : MonoBehaviour
     public void ResetGame()
     {
         TreeCount = 10;
-        EnemyCount = 0;
+        // Lumberjacks that FinishGame destroys 2 s later still take themselves off the count.
+        EnemyCount = FindObjectsOfType<LumberJackController>().Length;
 
         foreach (GameObject tree in trees)
         {

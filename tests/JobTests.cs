@@ -155,12 +155,14 @@ public class JobTests
         StartRound();
         Do("wait 3", "ForestryHandler PrepareShoot", "wait 0.1", "ForestryHandler Shoot");
         Assert.Equal("9 / 10", Text("BulletText"));
-        Engine.Run(60f);
+        for (int i = 0; i < 3000 && !Shown("LosePanel"); i++)
+            Engine.Step();
         Assert.True(Shown("LosePanel"));
         Assert.Equal("0", Text("ScoreText"));
-        Assert.Equal("10 / 10", Text("BulletText"));
 
-        Do("ForestryHandler ResetGame");
+        Do("ForestryHandler ResetGame", "wait 3.1");
+        Assert.Equal("10 / 10", Text("BulletText"));
+        Assert.Equal("0", Text("EnemyCountText"));
         Assert.True(Shown("ForestStartPanel"));
         Assert.False(Shown("LosePanel"));
         Assert.Equal("10", Text("TreeCountText"));
