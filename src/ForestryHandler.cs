@@ -40,20 +40,15 @@ public class ForestryHandler : MonoBehaviour
         TreeCount = 10;
         UpdateTree();
 
-        // The tracking events are reached through the base type. OnDestroy removes the same two
-        // handlers.
-        var im = (TargetAbstractBehaviour)targetBehaviour;
-
-        im.TargetFound += Loaded;
-        im.TargetLost += UnLoaded;
+        // OnDestroy removes the same two handlers.
+        targetBehaviour.TargetFound += Loaded;
+        targetBehaviour.TargetLost += UnLoaded;
     }
 
     private void OnDestroy() 
     {
-        var im = (TargetAbstractBehaviour)targetBehaviour;
-        
-        im.TargetFound -= Loaded;
-        im.TargetLost -= UnLoaded;
+        targetBehaviour.TargetFound -= Loaded;
+        targetBehaviour.TargetLost -= UnLoaded;
     }
 
     public void StartGame()
@@ -210,19 +205,18 @@ public class ForestryHandler : MonoBehaviour
     /// </summary>
     private IEnumerator SpawnEnemy()
     {
-        float diff = 3f;
-        yield return new WaitForSeconds(diff);
+        yield return new WaitForSeconds(3f);
         while(currentWave < waves.Length && TreeCount > 0)
         {
-            GameObject nl;
+            GameObject enemy;
 
             for (int i = 0; i < waves[currentWave]; i++)
             {
                 // Spawn x is within ±8 of the diorama's x, at world y 5 and z 15, before parenting
                 // to the diorama.
-                nl = Instantiate(enemyPrefab[Random.Range(0, enemyPrefab.Length)], new Vector3(diorama.position.x + Random.Range(-8f, 8f), 5f, 15f), Quaternion.identity);
-                nl.transform.SetParent(diorama);
-                nl.GetComponent<LumberJackController>().Init(this);
+                enemy = Instantiate(enemyPrefab[Random.Range(0, enemyPrefab.Length)], new Vector3(diorama.position.x + Random.Range(-8f, 8f), 5f, 15f), Quaternion.identity);
+                enemy.transform.SetParent(diorama);
+                enemy.GetComponent<LumberJackController>().Init(this);
 
                 yield return new WaitForSeconds(Random.Range(.1f, 1f));
             }
@@ -343,13 +337,13 @@ public class ForestryHandler : MonoBehaviour
         // The bar fills from 0 to 1 over 3 s, and then the magazine is set back to 10.
         float reloadTime = 3f;
 
-        float m_reload = 0f;
+        float elapsed = 0f;
 
-        while (m_reload < reloadTime)
+        while (elapsed < reloadTime)
         {
-            m_reload += Time.deltaTime;
+            elapsed += Time.deltaTime;
 
-            reloadBar.fillAmount = m_reload / reloadTime;
+            reloadBar.fillAmount = elapsed / reloadTime;
 
             yield return null;
         }
