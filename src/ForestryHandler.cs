@@ -266,7 +266,7 @@ public class ForestryHandler : MonoBehaviour
     [SerializeField] private Image reloadBar;
     bool isReloading;
 
-    Coroutine ShootEnumerator;
+    Coroutine shootCoroutine;
 
     /// <summary>
     /// If the magazine holds bullets, pressing starts charging. If it is empty, pressing starts a
@@ -276,7 +276,7 @@ public class ForestryHandler : MonoBehaviour
     {
         if(m_bulletCount > 0)
         {
-            ShootEnumerator = StartCoroutine(GatherShootPower());
+            shootCoroutine = StartCoroutine(GatherShootPower());
         }
         else if (!isReloading)
         {
@@ -303,11 +303,11 @@ public class ForestryHandler : MonoBehaviour
     public void Shoot()
     {
         // Releasing without a charge in progress fires nothing.
-        if (ShootEnumerator == null) return;
+        if (shootCoroutine == null) return;
 
-        StopCoroutine(ShootEnumerator);
+        StopCoroutine(shootCoroutine);
 
-        ShootEnumerator = null;
+        shootCoroutine = null;
 
         GameObject bullet = Instantiate(bulletPrefab, shootAnchor.position, shootAnchor.rotation);
 
@@ -322,7 +322,7 @@ public class ForestryHandler : MonoBehaviour
     public void Reload()
     {
         // No reload while charging, while reloading or while the magazine holds 10.
-        if (ShootEnumerator != null || isReloading || m_bulletCount > 9) return;
+        if (shootCoroutine != null || isReloading || m_bulletCount > 9) return;
 
         StartCoroutine(Reloading());
     }
