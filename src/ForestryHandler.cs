@@ -41,14 +41,14 @@ public class ForestryHandler : MonoBehaviour
         UpdateTree();
 
         // OnDestroy removes the same two handlers.
-        targetBehaviour.TargetFound += Loaded;
-        targetBehaviour.TargetLost += UnLoaded;
+        targetBehaviour.TargetFound += OnTargetFound;
+        targetBehaviour.TargetLost += OnTargetLost;
     }
 
     private void OnDestroy() 
     {
-        targetBehaviour.TargetFound -= Loaded;
-        targetBehaviour.TargetLost -= UnLoaded;
+        targetBehaviour.TargetFound -= OnTargetFound;
+        targetBehaviour.TargetLost -= OnTargetLost;
     }
 
     public void StartGame()
@@ -97,7 +97,7 @@ public class ForestryHandler : MonoBehaviour
         InvokeRepeating("FinishCheck", 10f, 2f);
     }
 
-    void Loaded(TargetAbstractBehaviour behaviour)
+    void OnTargetFound(TargetAbstractBehaviour behaviour)
     {
         SoundHandler.ChangeBGM(1);
         // During a round, finding the target again leaves the game paused. Only SetPause clears
@@ -108,7 +108,7 @@ public class ForestryHandler : MonoBehaviour
         }
     }
 
-    void UnLoaded(TargetAbstractBehaviour behaviour)
+    void OnTargetLost(TargetAbstractBehaviour behaviour)
     {
         SoundHandler.ChangeBGM(0);
         m_paused = true;

@@ -74,8 +74,8 @@ namespace Tallavo.WWTBACS
 
         void Start()
         {
-            targetBehaviour.TargetFound += Loaded;
-            targetBehaviour.TargetLost += UnLoaded;
+            targetBehaviour.TargetFound += OnTargetFound;
+            targetBehaviour.TargetLost += OnTargetLost;
         }
 
         public void StartGame()
@@ -91,12 +91,12 @@ namespace Tallavo.WWTBACS
         /// Background track 2 plays while the image target is tracked, and track 0 plays after it
         /// is lost.
         /// </summary>
-        void Loaded(TargetAbstractBehaviour behaviour)
+        void OnTargetFound(TargetAbstractBehaviour behaviour)
         {
             SoundHandler.ChangeBGM(2);
         }
 
-        void UnLoaded(TargetAbstractBehaviour behaviour)
+        void OnTargetLost(TargetAbstractBehaviour behaviour)
         {
             SoundHandler.ChangeBGM(0);
         }
