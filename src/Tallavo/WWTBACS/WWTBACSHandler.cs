@@ -80,8 +80,7 @@ namespace Tallavo.WWTBACS
 
         public void StartGame()
         {
-            WWTBACSQuestionObject[] qo = FindObjectsOfType<WWTBACSQuestionObject>();
-            foreach (WWTBACSQuestionObject q in qo)
+            foreach (WWTBACSQuestionObject q in FindObjectsOfType<WWTBACSQuestionObject>())
             {
                 q.Init();
             }
@@ -104,9 +103,9 @@ namespace Tallavo.WWTBACS
         public void UpdateProgress()
         {
             int progress = 0;
-            foreach (WWTBACSQuestion wwtq in questions)
+            foreach (WWTBACSQuestion question in questions)
             {
-                if (wwtq.answered)
+                if (question.answered)
                 {
                     progress++;
                 }
@@ -123,10 +122,9 @@ namespace Tallavo.WWTBACS
         public void FinishGame()
         {
             // The question markers are destroyed so none stay clickable on the ending screen.
-            WWTBACSQuestionMark[] QM = FindObjectsOfType<WWTBACSQuestionMark>();
-            foreach (WWTBACSQuestionMark wqm in QM)
+            foreach (WWTBACSQuestionMark mark in FindObjectsOfType<WWTBACSQuestionMark>())
             {
-                Destroy(wqm.gameObject);
+                Destroy(mark.gameObject);
             }
             float score = 0;
             foreach (WWTBACSQuestion q in questions)
@@ -168,10 +166,10 @@ namespace Tallavo.WWTBACS
 
         public void ResetGame()
         {
-            foreach (WWTBACSQuestion wwtq in questions)
+            foreach (WWTBACSQuestion question in questions)
             {
                 // Clearing answered makes UpdateProgress count from zero again.
-                wwtq.answered = false;
+                question.answered = false;
             }
             endingPanel.SetActive(false);
             startingPanel.SetActive(true);
@@ -226,30 +224,29 @@ namespace Tallavo.WWTBACS
         }
 
         /// <summary>
-        /// hl is the correct option and ans is the player's pick. Only the correct option's
-        /// highlight flashes, three times in all.
+        /// Only the correct option's highlight flashes, three times in all.
         /// </summary>
-        IEnumerator AnimateAnswer(int hl, int ans)
+        IEnumerator AnimateAnswer(int correctIndex, int answer)
         {
             int i = 0;
 
-            answerHighlights[hl].SetActive(true);
+            answerHighlights[correctIndex].SetActive(true);
             SoundHandler.PlaySFX(10);
             while (i < 2)
             {
                 yield return new WaitForSeconds(0.5f);
-                answerHighlights[hl].SetActive(false);
+                answerHighlights[correctIndex].SetActive(false);
                 yield return new WaitForSeconds(0.3f);
-                answerHighlights[hl].SetActive(true);
+                answerHighlights[correctIndex].SetActive(true);
                 SoundHandler.PlaySFX(10);
                 i++;
             }
             yield return new WaitForSeconds(2f);
             // The answer is recorded only after the flashes and the 2 s pause, about 3.6 s after
             // submitting.
-            questions[activeQuestion].SetAnswer(ans);
+            questions[activeQuestion].SetAnswer(answer);
             questionUIPanel.SetActive(false);
-            answerHighlights[hl].SetActive(false);
+            answerHighlights[correctIndex].SetActive(false);
         }
 
         string RightMessage
